@@ -178,7 +178,7 @@ namespace PRIRETIA.ACE.PCKGHLP
                     if (fileCount == -1)
                     {
                         byte[] extraBuffer = zipEntry.ExtraData;
-                        if (extraBuffer.Length == 4)
+                        if (extraBuffer != null && extraBuffer.Length == 4)
                         {
                             fileCount = BitConverter.ToInt32(extraBuffer, 0);
                         }

@@ -69,7 +69,7 @@ namespace PRIRETIA.ACE.PCKGHLP.Foundation.Private {
             try {
                 BackgroundWorker Operator = sender as BackgroundWorker;
 
-                if (ProcessingType_ == PackageProcessingType.CreatePackage) {
+                if (ProcessingType_ == PackageProcessingType.Create) {
                     PckgWorker.CreateFile(Source_, Destination_, Operator);
                 } else {
                     PckgWorker.OpenFile(Source_, Destination_, Operator);
