@@ -8,28 +8,8 @@ using Xunit;
 
 namespace PCKGHLP.Tests
 {
-    public class ZipUtilsTests : IDisposable
+    public class ZipUtilsTests : TempFolderTest
     {
-        private readonly string Root_ = Path.Combine(Path.GetTempPath(), "PCKGHLP.Tests", Guid.NewGuid().ToString("N"));
-
-        public ZipUtilsTests()
-        {
-            Directory.CreateDirectory(Root_);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(Root_, true);
-        }
-
-        private string Write(string relativePath, string content)
-        {
-            string path = Path.Combine(Root_, relativePath);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, content);
-            return path;
-        }
-
         [Fact]
         public void ZipFilesOfAFolderThenUnZipFilesRestoresItAndReportsProgress()
         {
@@ -44,12 +24,12 @@ namespace PCKGHLP.Tests
             var opener = new BackgroundWorker { WorkerReportsProgress = true };
             opener.ProgressChanged += (sender, e) => opening.Add(e.ProgressPercentage);
 
-            ZipUtils.ZipFiles(Path.Combine(Root_, "p.pckg"), Path.Combine(Root_, "in"), packer);
-            ZipUtils.UnZipFiles(Path.Combine(Root_, "p.pckg"), Path.Combine(Root_, "out"), opener);
+            ZipUtils.ZipFiles(PathOf("p.pckg"), PathOf("in"), packer);
+            ZipUtils.UnZipFiles(PathOf("p.pckg"), PathOf("out"), opener);
 
             foreach (string name in new[] { "top.txt", "empty.txt", "sub/a.txt", "sub/deeper/b.bin" })
             {
-                Assert.Equal(File.ReadAllBytes(Path.Combine(Root_, "in", name)), File.ReadAllBytes(Path.Combine(Root_, "out", name)));
+                Assert.Equal(File.ReadAllBytes(PathOf(Path.Combine("in", name))), File.ReadAllBytes(PathOf(Path.Combine("out", name))));
             }
             Assert.Equal(new[] { 25, 50, 75, 100 }, packing);
             Assert.Equal(new[] { 25, 50, 75, 100 }, opening);
@@ -64,11 +44,11 @@ namespace PCKGHLP.Tests
                 new ZipUtils.ArhiveEntry(Write("b.txt", "B"), Path.Combine("img", "small")),
             };
 
-            ZipUtils.ZipFiles(Path.Combine(Root_, "p.pckg"), entries, null);
-            ZipUtils.UnZipFiles(Path.Combine(Root_, "p.pckg"), Path.Combine(Root_, "out"), null);
+            ZipUtils.ZipFiles(PathOf("p.pckg"), entries, null);
+            ZipUtils.UnZipFiles(PathOf("p.pckg"), PathOf("out"), null);
 
-            Assert.Equal("A", File.ReadAllText(Path.Combine(Root_, "out", "docs", "a.txt")));
-            Assert.Equal("B", File.ReadAllText(Path.Combine(Root_, "out", "img", "small", "b.txt")));
+            Assert.Equal("A", File.ReadAllText(PathOf("out/docs/a.txt")));
+            Assert.Equal("B", File.ReadAllText(PathOf("out/img/small/b.txt")));
         }
 
         [Fact]
@@ -76,53 +56,53 @@ namespace PCKGHLP.Tests
         {
             Write("in/a.txt", "A");
             Write("in/b.txt", "B");
-            ZipUtils.ZipFiles(Path.Combine(Root_, "p.pckg"), Path.Combine(Root_, "in"), null);
+            ZipUtils.ZipFiles(PathOf("p.pckg"), PathOf("in"), null);
 
-            ZipUtils.UnZipBytes(File.ReadAllBytes(Path.Combine(Root_, "p.pckg")), Path.Combine(Root_, "out"), null);
+            ZipUtils.UnZipBytes(File.ReadAllBytes(PathOf("p.pckg")), PathOf("out"), null);
 
-            Assert.Equal("B", File.ReadAllText(Path.Combine(Root_, "out", "b.txt")));
+            Assert.Equal("B", File.ReadAllText(PathOf("out/b.txt")));
         }
 
         [Fact]
         public void APackageOfOneFileOpens()
         {
             Write("in/only.txt", "only");
-            ZipUtils.ZipFiles(Path.Combine(Root_, "p.pckg"), Path.Combine(Root_, "in"), null);
+            ZipUtils.ZipFiles(PathOf("p.pckg"), PathOf("in"), null);
 
-            ZipUtils.UnZipFiles(Path.Combine(Root_, "p.pckg"), Path.Combine(Root_, "out"), new BackgroundWorker { WorkerReportsProgress = true });
+            ZipUtils.UnZipFiles(PathOf("p.pckg"), PathOf("out"), new BackgroundWorker { WorkerReportsProgress = true });
 
-            Assert.Equal("only", File.ReadAllText(Path.Combine(Root_, "out", "only.txt")));
+            Assert.Equal("only", File.ReadAllText(PathOf("out/only.txt")));
         }
 
         [Fact]
         public void NullArgumentsAreReportedAndThrown()
         {
-            Assert.Throws<ApplicationException>(() => ZipUtils.ZipFiles(null, Root_, null));
-            Assert.Throws<ApplicationException>(() => ZipUtils.ZipFiles(Path.Combine(Root_, "p.pckg"), (ZipUtils.ArhiveEntry[])null, null));
-            Assert.Throws<ApplicationException>(() => ZipUtils.UnZipFiles(Path.Combine(Root_, "p.pckg"), null, null));
-            Assert.Throws<ApplicationException>(() => ZipUtils.UnZipBytes(null, Root_, null));
+            Assert.Throws<ApplicationException>(() => ZipUtils.ZipFiles(null, PathOf(""), null));
+            Assert.Throws<ApplicationException>(() => ZipUtils.ZipFiles(PathOf("p.pckg"), (ZipUtils.ArhiveEntry[])null, null));
+            Assert.Throws<ApplicationException>(() => ZipUtils.UnZipFiles(PathOf("p.pckg"), null, null));
+            Assert.Throws<ApplicationException>(() => ZipUtils.UnZipBytes(null, PathOf(""), null));
         }
 
         [Fact]
         public void AMissingSourceFileStopsPacking()
         {
-            var entries = new[] { new ZipUtils.ArhiveEntry(Path.Combine(Root_, "missing.txt"), "") };
+            var entries = new[] { new ZipUtils.ArhiveEntry(PathOf("missing.txt"), "") };
 
-            var thrown = Assert.Throws<SystemException>(() => ZipUtils.ZipFiles(Path.Combine(Root_, "p.pckg"), entries, null));
+            var thrown = Assert.Throws<SystemException>(() => ZipUtils.ZipFiles(PathOf("p.pckg"), entries, null));
             Assert.Contains("missing.txt", thrown.Message);
         }
 
         [Fact]
         public void AnEntryLeadingOutOfTheTargetIsRefused()
         {
-            using (var zip = new ZipOutputStream(File.Create(Path.Combine(Root_, "evil.pckg"))))
+            using (var zip = new ZipOutputStream(File.Create(PathOf("evil.pckg"))))
             {
                 zip.PutNextEntry(new ZipEntry("../x.txt"));
                 zip.Write(new byte[] { 1, 2, 3 }, 0, 3);
             }
 
-            Assert.Throws<SystemException>(() => ZipUtils.UnZipFiles(Path.Combine(Root_, "evil.pckg"), Path.Combine(Root_, "out"), null));
-            Assert.False(File.Exists(Path.Combine(Root_, "x.txt")));
+            Assert.Throws<SystemException>(() => ZipUtils.UnZipFiles(PathOf("evil.pckg"), PathOf("out"), null));
+            Assert.False(File.Exists(PathOf("x.txt")));
         }
     }
 }
