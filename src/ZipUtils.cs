@@ -129,9 +129,8 @@ namespace PRIRETIA.ACE.PCKGHLP
             {
                 string fileName = file.FileName;
                 // ArchivePath is the file's folder with the dir prefix cut off, so for dir "C:\a"
-                // the file "C:\a\b\f.txt" gets "\b"; dir must be spelled as the listing returns
-                // it.
-                string subPath = Path.GetDirectoryName(fileName).Substring(dir.Length);
+                // (or "C:\a\") the file "C:\a\b\f.txt" gets "\b".
+                string subPath = Path.GetDirectoryName(fileName).Substring(dir.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length);
                 file.ArchivePath = subPath;
             }
             return files;

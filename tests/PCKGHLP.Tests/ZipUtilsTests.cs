@@ -36,6 +36,19 @@ namespace PCKGHLP.Tests
         }
 
         [Fact]
+        public void AFolderGivenWithATrailingSeparatorIsPacked()
+        {
+            Write("in/top.txt", "top");
+            Write("in/sub/a.txt", "A");
+
+            ZipUtils.ZipFiles(PathOf("p.pckg"), PathOf("in") + Path.DirectorySeparatorChar, null);
+            ZipUtils.UnZipFiles(PathOf("p.pckg"), PathOf("out"), null);
+
+            Assert.Equal("top", File.ReadAllText(PathOf("out/top.txt")));
+            Assert.Equal("A", File.ReadAllText(PathOf("out/sub/a.txt")));
+        }
+
+        [Fact]
         public void ZipFilesOfEntriesStoresEachUnderItsArchivePath()
         {
             var entries = new[]
