@@ -177,15 +177,15 @@ namespace PRIRETIA.ACE.PCKGHLP.Foundation.Private
             // Both locations are read just before preparing, so a language switch between calls
             // takes effect without restarting. The English location is always passed as the second
             // location, even when languageCode is already "en-US".
-            var selectedPackageLocation = Settings.ReadPackage("Help", languageCode);
-            var englishHelpTeroPackInfo = Settings.ReadPackage("Help", "en-US");
+            var helpPackage = Settings.ReadPackage("Help", languageCode);
+            var helpEnPackage = Settings.ReadPackage("Help", "en-US");
 
             (PckgWorkerImpl_ as PckgWorker).PrepareHelpFilesImpl(
                                                                  languageCode,
                                                                  showProgress,
                                                                  owner,
-                                                                 selectedPackageLocation.Location,
-                                                                 englishHelpTeroPackInfo.Location);
+                                                                 helpPackage.Location,
+                                                                 helpEnPackage.Location);
 
             (PckgWorkerImpl_ as PckgWorker).ShowHelpImpl(helpURL, languageCode);
         }
