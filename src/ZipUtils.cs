@@ -79,7 +79,7 @@ namespace PRIRETIA.ACE.PCKGHLP
                     {
                         throw new SystemException("Failed to add file (file does not exist) " + entry.FileName);
                     }
-                    string fileName = Path.GetFileName(Path.GetFileName(entry.FileName));
+                    string fileName = Path.GetFileName(entry.FileName);
                     
                     // ArchivePath must not be null here; entries built with the one-argument
                     // constructor need it set first.
