@@ -67,15 +67,15 @@ namespace PRIRETIA.ACE.PCKGHLP.Foundation.Private {
 
         private void BackgroundWorker__DoWork(object sender, DoWorkEventArgs e) {
             try {
-                BackgroundWorker Operator = sender as BackgroundWorker;
+                BackgroundWorker backgroundWorker = sender as BackgroundWorker;
 
                 if (ProcessingType_ == PackageProcessingType.Create) {
-                    PckgWorker.CreateFile(Source_, Destination_, Operator);
+                    PckgWorker.CreateFile(Source_, Destination_, backgroundWorker);
                 } else {
-                    PckgWorker.OpenFile(Source_, Destination_, Operator);
+                    PckgWorker.OpenFile(Source_, Destination_, backgroundWorker);
                 }
 
-                Operator.ReportProgress(100);
+                backgroundWorker.ReportProgress(100);
             } catch (Exception exc) {
                 LogMessages.Exception(exc);
                 ExceptionThrown_ = exc;
