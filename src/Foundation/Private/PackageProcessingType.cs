@@ -1,6 +1,3 @@
-using ICSharpCode.SharpZipLib.Zip;
-using PRIRETIA.ACE.LOG.Foundation;
-
 namespace PRIRETIA.ACE.PCKGHLP.Foundation.Private
 {
     /// <summary>
